@@ -651,13 +651,15 @@ namespace KNmPraprBD
         }
 
         /// <summary>
-        /// Each call creates a new channel and drops the old one without closing it; the arguments
-        /// are kept for later reconnects.
+        /// Each call aborts the old channel, whatever its state, and creates a new one; the
+        /// arguments are kept for later reconnects.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             this.g_valueA = valueA;
             this.g_valueB = valueB;
+            if (this.com != null)
+                ((IClientChannel)this.com).Abort();
             this.com = new ServiceWrapper<ServiceReference.IKNmPraprWCF>(valueA, valueB).Channel;
         }
 
