@@ -320,7 +320,7 @@ namespace KNmPraprBD
                 object[] ObjParam = (object[])p_data_in;
                 object[] ObjParamOut;
                 int result = this.com.ProgramLogin(ObjParam, out ObjParamOut, out p_txtError);
-                p_data_out = (object)ObjParamOut;
+                p_data_out = ObjParamOut;
                 return result;
             }
             catch (FaultException xe)
@@ -364,7 +364,7 @@ namespace KNmPraprBD
             {
                 object[] ObjParam;
                 int result = this.com.Generic(pArrayIN, out ObjParam);
-                pDataOUT = (object)ObjParam;
+                pDataOUT = ObjParam;
                 return result;
             }
             catch (FaultException xe)
@@ -441,7 +441,7 @@ namespace KNmPraprBD
 
                 object[] ObjParam;
                 this.com.BuscarPathProgramaArreglo(objArrPrograma, pStParams, pStTipUsua, pStCodUsua, out ObjParam);
-                pDataOUT = (object)ObjParam;
+                pDataOUT = ObjParam;
             }
             catch (FaultException xe)
             {
@@ -467,8 +467,7 @@ namespace KNmPraprBD
             {
                 object[] pArrayIN = (object[])pDataIN;
 
-                int result = this.com.GenerarRMT(pArrayIN);
-                return result;
+                return this.com.GenerarRMT(pArrayIN);
             }
             catch (FaultException xe)
             {
@@ -525,7 +524,7 @@ namespace KNmPraprBD
 
                 object[] ObjParam;
                 int result = this.com.EjecutarSQL(pArrayIN, out ObjParam, out pStError);
-                pDataOUT = (object)ObjParam;
+                pDataOUT = ObjParam;
                 return result;
             }
             catch (FaultException xe)
@@ -538,7 +537,7 @@ namespace KNmPraprBD
                 object[] pArrayIN = (object[])pDataIN;
                 object[] ObjParam;
                 int result = this.com.EjecutarSQL(pArrayIN, out ObjParam, out pStError);
-                pDataOUT = (object)ObjParam;
+                pDataOUT = ObjParam;
                 return result;
             }
             catch (TimeoutException)
@@ -547,7 +546,7 @@ namespace KNmPraprBD
                 object[] pArrayIN = (object[])pDataIN;
                 object[] ObjParam;
                 int result = this.com.EjecutarSQL(pArrayIN, out ObjParam, out pStError);
-                pDataOUT = (object)ObjParam;
+                pDataOUT = ObjParam;
                 return result;
             }
             catch (System.Exception ex2)
@@ -568,7 +567,7 @@ namespace KNmPraprBD
 
                 object[] pArrayOUT;
                 int result = this.com.Procesar(pArrayIN, out pArrayOUT, out pStError);
-                pDataOut = (object)pArrayOUT;
+                pDataOut = pArrayOUT;
                 return result;
             }
             catch (FaultException xe)
@@ -605,7 +604,7 @@ namespace KNmPraprBD
 
                 object[] pArrayOUT;
                 int result = this.com.Progreso(pArrayIN, out pArrayOUT, out pStError);
-                pDataOut = (object)pArrayOUT;
+                pDataOut = pArrayOUT;
                 return result;
             }
             catch (FaultException xe)
@@ -618,7 +617,7 @@ namespace KNmPraprBD
                 object[] pArrayIN = (object[])pDataIn;
                 object[] pArrayOUT;
                 int result = this.com.Progreso(pArrayIN, out pArrayOUT, out pStError);
-                pDataOut = (object)pArrayOUT;
+                pDataOut = pArrayOUT;
                 return result;
             }
             catch (TimeoutException)
@@ -627,7 +626,7 @@ namespace KNmPraprBD
                 object[] pArrayIN = (object[])pDataIn;
                 object[] pArrayOUT;
                 int result = this.com.Progreso(pArrayIN, out pArrayOUT, out pStError);
-                pDataOut = (object)pArrayOUT;
+                pDataOut = pArrayOUT;
                 return result;
             }
             catch (System.Exception ex2)
