@@ -24,19 +24,19 @@ namespace AppServer
 
         public static void Main(string[] args)
         {
-            string a = args.Length > 0 ? args[0] : "localhost:8733";
-            string b = args.Length > 1 ? args[1] : "KNmPrapr";
-            ServiceHost host = Open(a, b);
-            Console.WriteLine("net.tcp://" + a + "/" + b + " abierto; Enter para terminar");
+            string address = args.Length > 0 ? args[0] : "localhost:8733";
+            string service = args.Length > 1 ? args[1] : "KNmPrapr";
+            ServiceHost host = Open(address, service);
+            Console.WriteLine("net.tcp://" + address + "/" + service + " abierto; Enter para terminar");
             if (Console.ReadLine() == null)
                 Thread.Sleep(Timeout.Infinite);
             host.Close();
         }
 
-        public static ServiceHost Open(string a, string b)
+        public static ServiceHost Open(string address, string service)
         {
             ServiceHost host = new ServiceHost(typeof(KNmPraprService));
-            host.AddServiceEndpoint(typeof(IKNmPraprWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://" + a + "/" + b);
+            host.AddServiceEndpoint(typeof(IKNmPraprWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://" + address + "/" + service);
             host.Open();
             return host;
         }
